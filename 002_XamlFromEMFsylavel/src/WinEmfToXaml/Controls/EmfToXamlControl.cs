@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace Sylavel.EmfToXaml.WinEmfToXaml.Controls
+{
+	public enum ViewMode
+	{
+		Stretch,
+		BestFit,
+		Normal
+	}
+}
