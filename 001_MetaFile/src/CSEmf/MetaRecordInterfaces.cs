@@ -3,7 +3,7 @@ namespace Sylavel.EmfToXaml
     using System;
     using System.Drawing;
 
-    using Sylavel.EmfToXaml.Interop.GDI32;
+    using static Sylavel.EmfToXaml.Interop.GDI32;
 
     /// <summary>
     /// Rappresenta il commento GDI
@@ -106,6 +106,14 @@ namespace Sylavel.EmfToXaml
     {
         private Rectangle _bound;
         private Point[] _points;
+
+        internal Polygon(EMRPOLYLINE16 record)
+        {
+            _bound = Rectangle.FromLTRB(record.rclBounds.left, record.rclBounds.top, record.rclBounds.right, record.rclBounds.bottom);
+            _points = new Point[record.apts.Length];
+            for (int i = 0; i < _points.Length; i++)
+                _points[i] = new Point(record.apts[i].x, record.apts[i].y);
+        }
         
         public Rectangle Bound
         {
@@ -140,6 +148,17 @@ namespace Sylavel.EmfToXaml
         private Rectangle _bound;
         private Point[] _points;
         private int[] _pointsNumber;
+
+        internal PolyPolygon(EMRPOLYPOLYLINE16 record)
+        {
+            _bound = Rectangle.FromLTRB(record.rclBounds.left, record.rclBounds.top, record.rclBounds.right, record.rclBounds.bottom);
+            _points = new Point[record.apts.Length];
+            for (int i = 0; i < _points.Length; i++)
+                _points[i] = new Point(record.apts[i].x, record.apts[i].y);
+            _pointsNumber = new int[record.aPolyCounts.Length];
+            for (int i = 0; i < _pointsNumber.Length; i++)
+                _pointsNumber[i] = (int)record.aPolyCounts[i];
+        }
         
         public Rectangle Bound
         {
@@ -253,6 +272,11 @@ namespace Sylavel.EmfToXaml
     public class SetViewPortExtEx: EmfMetaRecord
     {
         private Size _extent;
+
+        internal SetViewPortExtEx(EMRSETVIEWPORTEXTEX record)
+        {
+            _extent = new Size(record.szlExtent.cx, record.szlExtent.cy);
+        }
         
         public Size Extent
         {
@@ -280,6 +304,11 @@ namespace Sylavel.EmfToXaml
     public class SetWindowExtEx: EmfMetaRecord
     {
         private Size _extent;
+
+        internal SetWindowExtEx(EMRSETVIEWPORTEXTEX record)
+        {
+            _extent = new Size(record.szlExtent.cx, record.szlExtent.cy);
+        }
         
         public Size Extent
         {

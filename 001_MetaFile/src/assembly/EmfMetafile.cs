@@ -157,7 +157,7 @@ namespace Sylavel.EmfToXaml
 			meta = new Metafile(_fileName);
 
 			MetafileHeader header = meta.GetMetafileHeader();
-			hemf = meta.GetHenhmetafile();
+			hemf = header.IsWmf() ? GDI32.GetMetaFile(_fileName) : GDI32.GetEnhMetaFile(_fileName);
 			if (header.IsWmf())
 			{
 				meta.Dispose();

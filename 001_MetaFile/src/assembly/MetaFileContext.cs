@@ -27,8 +27,8 @@ namespace Sylavel.EmfToXaml
 
 		internal LogBrush _currentBrush;
 		internal LogicalPen _currentPen;
-		internal float _scaleXFactor;
-		internal float _scaleYFactor;
+		internal float _scaleXFactor = 1f;
+		internal float _scaleYFactor = 1f;
 
 		/// <summary>
 		/// Ricalcola i fattori di scala

@@ -4,7 +4,7 @@ namespace Sylavel.EmfToXaml
 	using System.Runtime.InteropServices;
 
 	using Sylavel.EmfToXaml.Interop;
-	using Sylavel.EmfToXaml.Interop.GDI32;
+	using static Sylavel.EmfToXaml.Interop.GDI32;
 
 	/// <summary>
 	/// Summary description for MetaRecordMarshaler.
@@ -24,90 +24,90 @@ namespace Sylavel.EmfToXaml
 		{
 			switch (_emr.iType)
 			{
-				case (int)EmfMetaRecordTypes.EMR_HEADER: 
+				case (int)EmfMetaRecordTypes.Header: 
 					return new UnknowMetaRecord();
-				case (int)EmfMetaRecordTypes.EMR_GDICOMMENT: // Commento GDI
+				case (int)EmfMetaRecordTypes.GDIComment: // Commento GDI
 					return getEMRGDICOMMENT();
-                case (int)EmfMetaRecordTypes.EMR_SETPOLYFILLMODE: // Modalità riempimento
+                case (int)EmfMetaRecordTypes.SetPolyFillMode: // Modalità riempimento
                     EMRSELECTCLIPPATH emrPolyFillMode;
                     emrPolyFillMode = (EMRSELECTCLIPPATH)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSELECTCLIPPATH));
                     return new SetPolyFillMode(emrPolyFillMode);
-                case (int)EmfMetaRecordTypes.EMR_SETBKMODE: // Modalità disegno
+                case (int)EmfMetaRecordTypes.SetBkMode: // Modalità disegno
                     EMRSELECTCLIPPATH emrBackMode;
                     emrBackMode = (EMRSELECTCLIPPATH)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSELECTCLIPPATH));
                     return new SetBackMode(emrBackMode);
-                case (int)EmfMetaRecordTypes.EMR_SETROP2: // Modalità disegno
+                case (int)EmfMetaRecordTypes.SetROP2: // Modalità disegno
                     EMRSELECTCLIPPATH emrSetRop2;
                     emrSetRop2 = (EMRSELECTCLIPPATH)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSELECTCLIPPATH));
                     return new SetROP2(emrSetRop2);
-                case (int)EmfMetaRecordTypes.EMR_SETMAPMODE: // Modalità mappa
+                case (int)EmfMetaRecordTypes.SetMapMode: // Modalità mappa
                     EMRSELECTCLIPPATH emrMapMode;
                     emrMapMode = (EMRSELECTCLIPPATH)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSELECTCLIPPATH));
                     return new SetMapMode(emrMapMode);
-                case (int)EmfMetaRecordTypes.EMR_SETVIEWPORTEXTEX: // Grandezza ViewPort
+                case (int)EmfMetaRecordTypes.SetViewPortExtEx: // Grandezza ViewPort
                     EMRSETVIEWPORTEXTEX emrSetViewPortExtEx;
                     emrSetViewPortExtEx = (EMRSETVIEWPORTEXTEX)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSETVIEWPORTEXTEX));
                     return new SetViewPortExtEx(emrSetViewPortExtEx);
-                case (int)EmfMetaRecordTypes.EMR_SETWINDOWEXTEX: // Grandezza Window
+                case (int)EmfMetaRecordTypes.SetWindowExtEx: // Grandezza Window
                     EMRSETVIEWPORTEXTEX emrSetWindowExtEx;
                     emrSetWindowExtEx = (EMRSETVIEWPORTEXTEX)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSETVIEWPORTEXTEX));
                     return new SetWindowExtEx(emrSetWindowExtEx);
-                case (int)EmfMetaRecordTypes.EMR_SETTEXTCOLOR: // Colore disegno
+                case (int)EmfMetaRecordTypes.SetTextColor: // Colore disegno
                     EMRSETTEXTCOLOR emrTextColor;
                     emrTextColor = (EMRSETTEXTCOLOR)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSETTEXTCOLOR));
                     return new SetTextColor(emrTextColor);
-                case (int)EmfMetaRecordTypes.EMR_SETBKCOLOR: // Colore sfondo
+                case (int)EmfMetaRecordTypes.SetBkColor: // Colore sfondo
                     EMRSETTEXTCOLOR emrBackColor;
                     emrBackColor = (EMRSETTEXTCOLOR)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSETTEXTCOLOR));
                     return new SetBackColor(emrBackColor);
-                case (int)EmfMetaRecordTypes.EMR_SETMETARGN: // Record senza dati
-                case (int)EmfMetaRecordTypes.EMR_REALIZEPALETTE:
-                case (int)EmfMetaRecordTypes.EMR_BEGINPATH:
-                case (int)EmfMetaRecordTypes.EMR_ENDPATH:
-                case (int)EmfMetaRecordTypes.EMR_CLOSEFIGURE:
-                case (int)EmfMetaRecordTypes.EMR_FLATTENPATH:
-                case (int)EmfMetaRecordTypes.EMR_WIDENPATH:
-                case (int)EmfMetaRecordTypes.EMR_ABORTPATH:
+                case (int)EmfMetaRecordTypes.SetMetaRgn: // Record senza dati
+                case (int)EmfMetaRecordTypes.RealizePalette:
+                case (int)EmfMetaRecordTypes.BeginPath:
+                case (int)EmfMetaRecordTypes.EndPath:
+                case (int)EmfMetaRecordTypes.CloseFigure:
+                case (int)EmfMetaRecordTypes.FlattenPath:
+                case (int)EmfMetaRecordTypes.WidenPath:
+                case (int)EmfMetaRecordTypes.AbortPath:
                     return new EmfMetaRecord();
-                case (int)EmfMetaRecordTypes.EMR_SETWINDOWORGEX: // Origine window
+                case (int)EmfMetaRecordTypes.SetWindowOrgEx: // Origine window
                     EMRSETVIEWPORTORGEX emrSetWindowOrgEx;
                     emrSetWindowOrgEx = (EMRSETVIEWPORTORGEX)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSETVIEWPORTORGEX));
                     return new SetWindowOrgEx(emrSetWindowOrgEx);
-                case (int)EmfMetaRecordTypes.EMR_SETVIEWPORTORGEX: // Origine viewport
+                case (int)EmfMetaRecordTypes.SetViewPortOrgEx: // Origine viewport
                     EMRSETVIEWPORTORGEX emrSetViewPortOrgEx;
                     emrSetViewPortOrgEx = (EMRSETVIEWPORTORGEX)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSETVIEWPORTORGEX));
                     return new SetViewPortOrgEx(emrSetViewPortOrgEx);
-                case (int)EmfMetaRecordTypes.EMR_CREATEPALETTE: // Crea palette
+                case (int)EmfMetaRecordTypes.CreatePalette: // Crea palette
                     return getEMRCREATEPALETTE();
-                case (int)EmfMetaRecordTypes.EMR_SELECTPALETTE: // Seleziona palette
+                case (int)EmfMetaRecordTypes.SelectPalette: // Seleziona palette
                     EMRSELECTPALETTE emrSelectPalette;
                     emrSelectPalette = (EMRSELECTPALETTE)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSELECTPALETTE));
                     return new SelectPalette(emrSelectPalette);
-                case (int)EmfMetaRecordTypes.EMR_SELECTOBJECT: // Seleziona oggetto
+                case (int)EmfMetaRecordTypes.SelectObject: // Seleziona oggetto
                     EMRSELECTOBJECT emrSelectObject;
                     emrSelectObject = (EMRSELECTOBJECT)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSELECTOBJECT));
                     return new SelectObject(emrSelectObject);
-                case (int)EmfMetaRecordTypes.EMR_DELETEOBJECT: // Cancella oggetto
+                case (int)EmfMetaRecordTypes.DeleteObject: // Cancella oggetto
                     EMRSELECTOBJECT emrDeleteObject;
                     emrDeleteObject = (EMRSELECTOBJECT)Marshal.PtrToStructure(_lpEMFR, typeof(EMRSELECTOBJECT));
                     return new DeleteObject(emrDeleteObject);
-                case (int)EmfMetaRecordTypes.EMR_CREATEBRUSHINDIRECT: // Crea brush
+                case (int)EmfMetaRecordTypes.CreateBrushIndirect: // Crea brush
                     EMRCREATEBRUSHINDIRECT emrCreateBrushIndirect;
                     emrCreateBrushIndirect = (EMRCREATEBRUSHINDIRECT)Marshal.PtrToStructure(_lpEMFR, typeof(EMRCREATEBRUSHINDIRECT));
                     return new CreateBrushIndirect(emrCreateBrushIndirect);
-                case (int)EmfMetaRecordTypes.EMR_POLYGON16: // Disegna poligono
+                case (int)EmfMetaRecordTypes.Polygon16: // Disegna poligono
                     EMRPOLYLINE16 emrPolygon;
                     emrPolygon = getEMRPOLYLINE16();
                     return new Polygon(emrPolygon);
-                case (int)EmfMetaRecordTypes.EMR_EXTSELECTCLIPRGN: // Seleziona clip region
+                case (int)EmfMetaRecordTypes.ExtSelectClipRgn: // Seleziona clip region
                     return getEMREXTSELECTCLIPRGN();
-                case (int)EmfMetaRecordTypes.EMR_CREATEPEN: // Crea pen
+                case (int)EmfMetaRecordTypes.CreatePen: // Crea pen
                     EMRCREATEPEN emrCreatePen;
                     emrCreatePen = (EMRCREATEPEN)Marshal.PtrToStructure(_lpEMFR, typeof(EMRCREATEPEN));
                     return new CreatePen(emrCreatePen);
-                case (int)EmfMetaRecordTypes.EMR_POLYPOLYGON16: // Disegna polipoligono
+                case (int)EmfMetaRecordTypes.PolyPolygon16: // Disegna polipoligono
                     return getEMRPOLYPOLYLINE16();
-                case (int)EmfMetaRecordTypes.EMR_ELLIPSE: // Disegna ellisse
+                case (int)EmfMetaRecordTypes.Ellipse: // Disegna ellisse
                     EMRELLIPSE emrEllipse;
                     emrEllipse = (EMRELLIPSE)Marshal.PtrToStructure(_lpEMFR, typeof(EMRELLIPSE));
                     return new Ellipse(emrEllipse);
@@ -272,7 +272,7 @@ namespace Sylavel.EmfToXaml
             for (int i = 0; i < emrTemp.nPolys; i++)
 			{
 				n += Marshal.SizeOf(typeof(uint));
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt32() + n);
+				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt64() + n);
 				uint l = (uint)Marshal.PtrToStructure(pPtr, typeof(uint));
 				
 				emr.aPolyCounts[i] = l;
@@ -281,7 +281,7 @@ namespace Sylavel.EmfToXaml
 			n += 4;
             for (int i = 0; i < emrTemp.cpts; i++)
 			{
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt32() + n + i * Marshal.SizeOf(typeof(POINTS)));
+				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt64() + n + i * Marshal.SizeOf(typeof(POINTS)));
 				POINTS pt = (POINTS)Marshal.PtrToStructure(pPtr, typeof(POINTS));
                 emr.apts[i] = pt;
 			}
@@ -304,7 +304,7 @@ namespace Sylavel.EmfToXaml
 			int n = 28;
             for (int i = 0; i < pl16tmp.cpts; i++)                 // X non aligned
 			{
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt32() + n + i * Marshal.SizeOf(typeof(POINTS)));
+				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt64() + n + i * Marshal.SizeOf(typeof(POINTS)));
 				POINTS pt = (POINTS)Marshal.PtrToStructure(pPtr, typeof(POINTS));
                 mrPolyline16.apts[i] = pt;
 			}

@@ -4,7 +4,7 @@ namespace Sylavel.EmfToXaml
     using System.Drawing;
     using System.ComponentModel;
 
-	using Interop.GDI32;
+	using static Interop.GDI32;
 
 	/// <summary>
 	/// Rappresenta uno meta record creato dalla funzione EnumEnhMetaFile

@@ -3,7 +3,7 @@ namespace Sylavel.EmfToXaml
     using System;
     using System.Drawing;
 
-    using Sylavel.EmfToXaml.Interop.GDI32;
+    using static Sylavel.EmfToXaml.Interop.GDI32;
 
     /// <summary>
     /// Summary description for EnhMetafileHeader.

@@ -13,6 +13,13 @@ namespace Sylavel.EmfToXaml
 		private Point _viewPortOrigin;
 		#endregion
 
+		#region Constructors
+		internal SetViewPortOrgEx(EMRSETVIEWPORTORGEX record)
+		{
+			_viewPortOrigin = new Point(record.ptlOrigin.x, record.ptlOrigin.y);
+		}
+		#endregion
+
 		#region Properties
 		public Point ViewPortOrigin
 		{

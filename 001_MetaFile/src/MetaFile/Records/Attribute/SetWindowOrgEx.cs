@@ -1,6 +1,6 @@
 using System.Drawing;
 
-using EMRSETWINDOWORGEX = Sylavel.EmfToXaml.Interop.GDI32.EMRSETWINDOWORGEX;
+using EMRSETWINDOWORGEX = Sylavel.EmfToXaml.Interop.GDI32.EMRSETVIEWPORTORGEX;
 
 namespace Sylavel.EmfToXaml
 {
@@ -11,6 +11,13 @@ namespace Sylavel.EmfToXaml
 	{
 		#region Fields
 		private Point _windowOrigin;
+		#endregion
+
+		#region Constructors
+		internal SetWindowOrgEx(EMRSETWINDOWORGEX record)
+		{
+			_windowOrigin = new Point(record.ptlOrigin.x, record.ptlOrigin.y);
+		}
 		#endregion
 
 		#region Properties

@@ -21,6 +21,23 @@ namespace Sylavel.EmfToXaml
 		{
 		}
 
+		internal LogicalPen(LOGPEN pen)
+		{
+			_style = (PenStyle)(pen.lopnStyle & 0xF);
+			_width = new Point(pen.lopnWidth.x, pen.lopnWidth.y);
+			_color = ColorTranslator.FromWin32((int)pen.lopnColor);
+			_isNull = _style == PenStyle.Null;
+		}
+
+		internal static LogicalPen CreateBlackPen()
+		{
+			LogicalPen p = new LogicalPen();
+			p._color = Color.Black;
+			p._width = new Point(1, 0);
+			p._style = PenStyle.Solid;
+			return p;
+		}
+
 		internal static LogicalPen CreateNullPen()
 		{
 			LogicalPen p = new LogicalPen();
