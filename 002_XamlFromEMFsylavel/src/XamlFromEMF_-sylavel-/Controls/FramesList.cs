@@ -76,13 +76,12 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml.Controls {
 				if (position.X<=clip.Right && !frame.Added) {
 					// Add!!!
 					viewer = new FrameViewer(frame);
-					position = new Point(-viewer.Size.Width, -viewer.Size.Height);
-					viewer.Location = position;
+					viewer.Location = new Point(-viewer.Size.Width, -viewer.Size.Height);
 					viewer.Click+=new EventHandler(Frame_Click);
 					Controls.Add(viewer);
 					frame.Added = true;
 					frame.Visible = false;
-					lastRight = position.Y + size.Width;
+					lastRight = position.X + size.Width;
 					frame.Viewer = viewer;
 				} else if (frame.Added) {
 					viewer = frame.Viewer;

@@ -126,7 +126,7 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml.Controls
 					newHeight = ClientRectangle.Height;
 					newWidth = windowBounds.Width * ClientRectangle.Height / Convert.ToSingle(windowBounds.Height);
 				}
-			} else if (ViewMode==ViewMode.DockToControl) {
+			} else if (ViewMode==ViewMode.Stretch) {
 				// Ricalcolo visto che non invoca il resize
 				newWidth = ClientRectangle.Width;
 				newHeight = ClientRectangle.Height;

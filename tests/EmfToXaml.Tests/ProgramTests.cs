@@ -1,0 +1,219 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Sylavel.EmfToXaml.WinEmfToXaml;
+using Sylavel.EmfToXaml.WinEmfToXaml.Components;
+using Sylavel.EmfToXaml.WinEmfToXaml.Controls;
+using Xunit;
+
+namespace Sylavel.EmfToXaml.Tests
+{
+	/// <summary>The program's window, driven as its menus and controls drive it (needs a display: xvfb-run).</summary>
+	public class ProgramTests
+	{
+		/// <summary>Runs a test on a UI thread of its own, with a main window that has opened the drawing.</summary>
+		internal static void WithLoadedWindow(Action<MainForm> test)
+		{
+			Exception error = null;
+			var thread = new Thread(() =>
+			{
+				try
+				{
+					using (var form = new MainForm())
+					{
+						form.Show();
+						Set(form, "_currentFilename", Metafiles.Emf(LibraryTests.Drawing));
+						Call(form, "LoadMetafile");
+						Pump(() => Get<StatusBar>(form, "statusBar").Text == "Records count: 13");
+						test(form);
+					}
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			thread.Join();
+			if (error != null)
+				throw new Exception(error.Message, error);
+		}
+
+		internal static void Pump(Func<bool> until)
+		{
+			DateTime end = DateTime.Now.AddSeconds(30);
+			while (!until())
+			{
+				Assert.True(DateTime.Now < end, "timed out");
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+			Application.DoEvents();
+		}
+
+		internal static T Get<T>(object target, string field)
+		{
+			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+		}
+
+		private static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		}
+
+		private static void Call(object target, string method)
+		{
+			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+		}
+
+		private static void Activate(MainForm form, string item)
+		{
+			Get<TD.SandBar.ToolbarItemBase>(form, item).PerformActivate();
+			Application.DoEvents();
+		}
+
+		[Fact]
+		public void OpeningAMetafileListsItsFramesAndEnablesExport()
+		{
+			WithLoadedWindow(form =>
+			{
+				Assert.Equal("Sylavel - Emf to Xaml converter", form.Text);
+				Assert.Equal(new[] { "&File", "&Edit", "&View", "&Help" }, ((MenuStrip)Get<TD.SandBar.MenuBar>(form, "menuBar")).Items.Cast<ToolStripItem>()
+					.Where(i => i.Available).Select(i => i.Text));
+				Assert.True(Get<TD.SandBar.ButtonItem>(form, "buttonExportItem").Enabled);
+				Assert.True(Get<TD.SandBar.MenuButtonItem>(form, "menuButtonEditCopyAsBitmapItem").Enabled);
+				Assert.Equal(13, form.Frames.Count);
+				Assert.Same(form.MetaRecords[9], form.Frames[9].MetaRecord);
+				Assert.Equal(13, Get<FramesList>(form, "framesList").Controls.Count);
+			});
+		}
+
+		[Fact]
+		public void FramesFollowTheViewFilterSelectionAndCheckbox()
+		{
+			WithLoadedWindow(form =>
+			{
+				Func<int> visible = () => Enumerable.Range(0, form.Frames.Count).Count(i => form.Frames[i].Visible);
+				Assert.Equal(3, visible());
+				Activate(form, "menuButtonViewObjectItem");
+				Assert.Equal(7, visible());
+				Activate(form, "menuButtonViewGenericsItem");
+				Assert.Equal(13, visible());
+
+				Get<FramesList>(form, "framesList").SelectFrame(9);
+				Assert.Same(form.Frames[9].MetaRecord, Get<PropertyGrid>(form, "frameProperties").SelectedObject);
+
+				int changes = 0;
+				form.Frames.SkipChanged += (s, e) => changes++;
+				Get<CheckBox>(form.Frames[9].Viewer, "exportFrame").Checked = false;
+				Assert.True(form.Frames[9].Skip);
+				Assert.Equal(1, changes);
+				var play = Get<PlayRecordEventHandler>(Get<MetafileViewer>(form, "metafileViewer"), "playRecordHandler");
+				Assert.True(play(9));
+				Assert.False(play(8));
+			});
+		}
+
+		[Fact]
+		public void ViewModesAndZoomChangeTheViewer()
+		{
+			WithLoadedWindow(form =>
+			{
+				var viewer = Get<MetafileViewer>(form, "metafileViewer");
+				ComboBox zoom = Get<TD.SandBar.ComboBoxItem>(form, "comboBoxZoomItem").ComboBox;
+				Assert.Equal(DockStyle.Fill, viewer.Dock);
+				Activate(form, "menuButtonViewNormalItem");
+				Assert.Equal(ViewMode.Normal, viewer.ViewMode);
+				Assert.Equal(new Size(100, 100), viewer.ClientSize);
+				Activate(form, "menuButtonZoomInItem");
+				Assert.Equal("110%", zoom.Text);
+				Assert.Equal(new Size(110, 110), viewer.ClientSize);
+				zoom.Text = "200%";
+				Call(form, "comboBoxZoomItem_SelectedValueChanged", zoom);
+				Assert.Equal(2f, viewer.Zoom);
+				zoom.Text = "big";
+				Call(form, "comboBoxZoomItem_SelectedValueChanged", zoom);
+				Assert.Equal("200%", zoom.Text);
+				Activate(form, "menuButtonViewStretchItem");
+				Assert.Equal(ViewMode.Stretch, viewer.ViewMode);
+				Assert.Equal(viewer.Parent.ClientSize, viewer.GetDrawRectangle().Size);
+				Activate(form, "menuButtonPlayAllItem");
+				Assert.False(form.PlayAllFrames);
+			});
+		}
+
+		private static void Call(object target, string method, ComboBox sender)
+		{
+			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { sender, EventArgs.Empty });
+		}
+
+		[Fact]
+		public void ExportWizardRefusesBadInputAndLeavesOutUncheckedFrames()
+		{
+			WithLoadedWindow(form =>
+			{
+				form.Frames[9].Skip = true;
+				string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xaml");
+				using (var export = new ExportForm(form))
+				{
+					export.Show();
+					var wizard = Get<WizardControl.Wizard>(export, "wizard");
+					Func<WizardControl.WizardPage, bool> shown = page => { Application.DoEvents(); return page.Visible; };
+					wizard.NextButton.PerformClick();
+					Assert.True(shown(Get<WizardControl.WizardPage>(export, "wizardFileName")));
+					Get<TextBox>(export, "outputFilename").Text = " ";
+					wizard.NextButton.PerformClick();
+					Assert.True(shown(Get<WizardControl.WizardPage>(export, "wizardFileName")));
+					Get<TextBox>(export, "outputFilename").Text = output;
+					wizard.NextButton.PerformClick();
+					Assert.True(shown(Get<WizardControl.WizardPage>(export, "wizardSettings")));
+					Assert.Equal("Convert", wizard.NextText);
+					Get<RadioButton>(export, "transformRadio").Checked = true;
+					Get<CheckBox>(export, "scaleOption").Checked = true;
+					Get<TextBox>(export, "scaleX").Text = "x";
+					wizard.NextButton.PerformClick();
+					Assert.True(shown(Get<WizardControl.WizardPage>(export, "wizardSettings")));
+					Get<TextBox>(export, "scaleX").Text = "50";
+					wizard.NextButton.PerformClick();
+					var log = Get<RichTextBox>(export, "progressOutput");
+					Pump(() => log.Text.Contains("skipped 2 records") && wizard.NextButton.Enabled);
+					Assert.Contains("- Header\n- \tNon supported", log.Text.Replace("\r", ""));
+				}
+				string xaml = File.ReadAllText(output);
+				Assert.Contains("<ScaleTransform ScaleX=\"0.5\" ScaleY=\"1\" />", xaml);
+				Assert.Contains("<Polygon", xaml);
+				Assert.DoesNotContain("<Ellipse", xaml);
+			});
+		}
+
+		/// <summary>Mono keeps no image it can read back from the X clipboard: ask X, as another program would.</summary>
+		[Fact]
+		public void CopyAsBitmapPutsTheDrawingOnTheClipboard()
+		{
+			WithLoadedWindow(form =>
+			{
+				Activate(form, "menuButtonEditCopyAsBitmapItem");
+				var xclip = Process.Start(new ProcessStartInfo("xclip", "-selection clipboard -t TARGETS -o") { RedirectStandardOutput = true, UseShellExecute = false });
+				var targets = xclip.StandardOutput.ReadToEndAsync();
+				Pump(() => targets.IsCompleted);
+				Assert.Contains("BITMAP", targets.Result);
+			});
+		}
+
+		[Fact]
+		public void ExitClosesTheWindow()
+		{
+			WithLoadedWindow(form =>
+			{
+				Activate(form, "menuButtonExitItem");
+				Assert.True(form.IsDisposed || !form.Visible);
+			});
+		}
+	}
+}
