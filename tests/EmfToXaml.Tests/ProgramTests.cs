@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -19,19 +20,27 @@ namespace Sylavel.EmfToXaml.Tests
 		/// <summary>Runs a test on a UI thread of its own, with a main window that has opened the drawing.</summary>
 		internal static void WithLoadedWindow(Action<MainForm> test)
 		{
+			OnUiThread(() =>
+			{
+				using (var form = new MainForm())
+				{
+					form.Show();
+					Set(form, "_currentFilename", Metafiles.Emf(LibraryTests.Drawing));
+					Call(form, "LoadMetafile");
+					Pump(() => Get<StatusBar>(form, "statusBar").Text == "Records count: 13");
+					test(form);
+				}
+			});
+		}
+
+		private static void OnUiThread(Action test)
+		{
 			Exception error = null;
 			var thread = new Thread(() =>
 			{
 				try
 				{
-					using (var form = new MainForm())
-					{
-						form.Show();
-						Set(form, "_currentFilename", Metafiles.Emf(LibraryTests.Drawing));
-						Call(form, "LoadMetafile");
-						Pump(() => Get<StatusBar>(form, "statusBar").Text == "Records count: 13");
-						test(form);
-					}
+					test();
 				}
 				catch (Exception e)
 				{
@@ -214,6 +223,35 @@ namespace Sylavel.EmfToXaml.Tests
 				Activate(form, "menuButtonExitItem");
 				Assert.True(form.IsDisposed || !form.Visible);
 			});
+		}
+
+		[Fact]
+		public void FeedbackReachesTheEmailSenderService()
+		{
+			string store = Path.GetTempFileName();
+			var server = new WebHosts.Server(0, store);
+			server.Start();
+			IWebProxy proxy = WebRequest.DefaultWebProxy;
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + server.Port);
+			try
+			{
+				OnUiThread(() =>
+				{
+					using (var feedback = new FeedbackForm(null, "Unhandled exception", "at MainForm.Main()"))
+					{
+						feedback.Show();
+						Get<TextBox>(feedback, "fromAddress").Text = "user@example.com";
+						Get<Button>(feedback, "buttonSend").PerformClick();
+						Assert.Equal(DialogResult.OK, feedback.DialogResult);
+					}
+				});
+			}
+			finally
+			{
+				WebRequest.DefaultWebProxy = proxy;
+				server.Stop();
+			}
+			Assert.Equal("From: user@example.com\nSubject: Unhandled exception\n\nat MainForm.Main()\n.\n", File.ReadAllText(store));
 		}
 	}
 }
