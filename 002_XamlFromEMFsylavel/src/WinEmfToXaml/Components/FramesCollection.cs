@@ -42,6 +42,8 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml.Components
 
 		private void MainForm_MetafileRefreshed(object sender, EventArgs e)
 		{
+			// Sul thread della form: la lista dei frame non deve cambiare mentre viene disegnata
+			if (_mainForm.InvokeRequired) { _mainForm.Invoke(new EventHandler(MainForm_MetafileRefreshed), new object[]{sender, e}); return; }
 			ArrayList list = new ArrayList();
 			EventHandler handler = new EventHandler(Frame_SkipChanged);
 			foreach (EmfMetaRecord record in _mainForm.MetaRecords)
