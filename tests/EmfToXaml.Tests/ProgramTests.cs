@@ -76,9 +76,9 @@ namespace Sylavel.EmfToXaml.Tests
 			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 		}
 
-		private static void Call(object target, string method)
+		private static void Call(object target, string method, params object[] arguments)
 		{
-			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, arguments);
 		}
 
 		private static void Activate(MainForm form, string item)
@@ -144,10 +144,10 @@ namespace Sylavel.EmfToXaml.Tests
 				Assert.Equal("110%", zoom.Text);
 				Assert.Equal(new Size(110, 110), viewer.ClientSize);
 				zoom.Text = "200%";
-				Call(form, "comboBoxZoomItem_SelectedValueChanged", zoom);
+				Call(form, "comboBoxZoomItem_SelectedValueChanged", zoom, EventArgs.Empty);
 				Assert.Equal(2f, viewer.Zoom);
 				zoom.Text = "big";
-				Call(form, "comboBoxZoomItem_SelectedValueChanged", zoom);
+				Call(form, "comboBoxZoomItem_SelectedValueChanged", zoom, EventArgs.Empty);
 				Assert.Equal("200%", zoom.Text);
 				Activate(form, "menuButtonViewStretchItem");
 				Assert.Equal(ViewMode.Stretch, viewer.ViewMode);
@@ -155,11 +155,6 @@ namespace Sylavel.EmfToXaml.Tests
 				Activate(form, "menuButtonPlayAllItem");
 				Assert.False(form.PlayAllFrames);
 			});
-		}
-
-		private static void Call(object target, string method, ComboBox sender)
-		{
-			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { sender, EventArgs.Empty });
 		}
 
 		[Fact]
