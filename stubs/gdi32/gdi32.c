@@ -169,9 +169,11 @@ void *GetMetaFile(const char *path)
 {
 	uint32_t size;
 	uint8_t *data = read_file(path, &size);
-	void *h = data ? wmf_handle(data, size) : NULL;
-	free(data);
-	return h;
+	if (!data || !is_wmf(data, size)) {
+		free(data);
+		return NULL;
+	}
+	return add_handle(data, size, NULL);
 }
 
 void *SetMetaFileBitsEx(uint32_t size, const uint8_t *bits)
