@@ -50,6 +50,24 @@ static metafile *find_handle(void *key)
 	return NULL;
 }
 
+/* Frees a handle of GetEnhMetaFile, GetMetaFile or SetMetaFileBitsEx; 0 for an unknown one */
+static int delete_handle(void *key)
+{
+	for (metafile **p = &handles; *p; p = &(*p)->next)
+		if (key && (*p)->key == key) {
+			metafile *m = *p;
+			*p = m->next;
+			free(m->data);
+			free(m);
+			return 1;
+		}
+	return 0;
+}
+
+int DeleteEnhMetaFile(void *hemf) { return delete_handle(hemf); }
+
+int DeleteMetaFile(void *hmf) { return delete_handle(hmf); }
+
 static uint8_t *read_file(const char *path, uint32_t *size)
 {
 	FILE *f = fopen(path, "rb");

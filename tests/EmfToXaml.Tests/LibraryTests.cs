@@ -50,12 +50,15 @@ namespace Sylavel.EmfToXaml.Tests
 		[Fact]
 		public void LoadReadsTheHeaderAndRefusesMissingFiles()
 		{
+			IntPtr handle;
 			using (var metafile = new EmfMetafile(Emf(Drawing)))
 			{
+				handle = metafile.HandleEmf;
 				Assert.Equal(108, metafile.Header.Size);
 				Assert.Equal(Rectangle.FromLTRB(0, 0, 100, 100), metafile.Header.Bounds);
 				Assert.Equal(Rectangle.FromLTRB(0, 0, 2646, 2646), metafile.Header.Frame);
 			}
+			Assert.Equal(0u, Interop.GDI32.GetEnhMetaFileHeader(handle, 0, IntPtr.Zero));
 			Assert.Throws<ArgumentNullException>(() => new EmfMetafile(null));
 			Assert.Throws<FileNotFoundException>(() => new EmfMetafile("/nonexistent/file.emf"));
 		}
@@ -99,10 +102,14 @@ namespace Sylavel.EmfToXaml.Tests
 			Assert.Equal(XamlConstants.XamlNamespace, doc.DocumentElement.NamespaceURI);
 			Assert.Equal("Canvas", doc.DocumentElement.FirstChild.LocalName);
 			Assert.Equal(
-				"Ellipse Canvas.Left=10 Canvas.Top=20 Width=40 Height=20 Stroke=#C80000 StrokeThickness=3 Fill=Blue\n" +
+				"Ellipse Canvas.Left=0 Canvas.Top=20 Width=20 Height=20 Stroke=#C80000 StrokeThickness=3 Fill=Blue\n" +
 				"Polygon Points=0,0 10,0 10,20 Stroke=#C80000 StrokeThickness=3 Fill=Blue\n" +
 				"Path Data= M 0 0 L 10 0 L 10 20 Z M 20 10 L 30 10 L 30 30 Z Stroke=#C80000 StrokeThickness=3 Fill=Blue",
 				Shapes(doc));
+
+			// Extents set again replace the old ones; a text colour with its high bit set is read as none
+			string again = Emf(new[] { new[] { EmrSetTextColor, -1 } }.Concat(Drawing.Take(3)).Concat(Drawing.Skip(1)).ToArray());
+			Assert.Equal(Shapes(doc), Shapes(Convert(again)));
 		}
 
 		[Fact]

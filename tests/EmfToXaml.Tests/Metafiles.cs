@@ -8,7 +8,7 @@ namespace Sylavel.EmfToXaml.Tests
 	public static class Metafiles
 	{
 		public const int EmrSetWindowExtEx = 9, EmrSetWindowOrgEx = 10, EmrSetViewportExtEx = 11, EmrSetViewportOrgEx = 12, EmrEof = 14,
-			EmrSetMapMode = 17, EmrSetBkMode = 18, EmrSetBkColor = 25, EmrSelectObject = 37, EmrCreatePen = 38, EmrCreateBrushIndirect = 39,
+			EmrSetMapMode = 17, EmrSetBkMode = 18, EmrSetTextColor = 24, EmrSetBkColor = 25, EmrSelectObject = 37, EmrCreatePen = 38, EmrCreateBrushIndirect = 39,
 			EmrDeleteObject = 40, EmrEllipse = 42, EmrSelectPalette = 48, EmrCreatePalette = 49, EmrGdiComment = 70, EmrExtSelectClipRgn = 75,
 			EmrPolygon16 = 86, EmrPolyPolygon16 = 91, EmrSetPixelV = 15;
 

@@ -292,8 +292,8 @@ namespace Sylavel.EmfToXaml
             
             // Cambio l'estensione del Viewport
             this.NewContext();
-            this.Context._viewPortExtent.Width += this.Extent.Width;
-            this.Context._viewPortExtent.Height += this.Extent.Height;
+            this.Context._viewPortExtent.Width = this.Extent.Width;
+            this.Context._viewPortExtent.Height = this.Extent.Height;
             this.Context.ComputeScaleFactors();
         }
     }
@@ -329,8 +329,8 @@ namespace Sylavel.EmfToXaml
 
             // Modifico il dimensioni window
             this.NewContext();
-            this.Context._windowExtent.Width += this.Extent.Width;
-            this.Context._windowExtent.Height += this.Extent.Height;
+            this.Context._windowExtent.Width = this.Extent.Width;
+            this.Context._windowExtent.Height = this.Extent.Height;
             this.Context.ComputeScaleFactors();
         }
     }

@@ -270,8 +270,10 @@ namespace Sylavel.EmfToXaml
 		private void Ellipse(Ellipse record)
 		{
 			XmlElement e = CreateElement("Ellipse", _container);
-			SizeF size = new SizeF(record.Bound.Width, record.Bound.Height);
-			PointF point = new PointF(record.Bound.X, record.Bound.Y);
+			// The bound corners go through the window/viewport mapping, as the polygon points do
+			PointF from = PointToViewPort(record.Bound.Location, record), to = PointToViewPort(new Point(record.Bound.Right, record.Bound.Bottom), record);
+			SizeF size = new SizeF(Math.Abs(to.X - from.X), Math.Abs(to.Y - from.Y));
+			PointF point = new PointF(Math.Min(from.X, to.X), Math.Min(from.Y, to.Y));
 			CreateAttribute("Canvas.Left", point.X.ToString(System.Globalization.NumberFormatInfo.InvariantInfo), e);
 			CreateAttribute("Canvas.Top", point.Y.ToString(System.Globalization.NumberFormatInfo.InvariantInfo), e);
 			CreateAttribute("Width", size.Width.ToString(System.Globalization.NumberFormatInfo.InvariantInfo), e);

@@ -17,6 +17,7 @@ namespace Sylavel.EmfToXaml
 		private Metafile meta;
 		private EnhMetafileHeader _header;
 		private IntPtr hemf = IntPtr.Zero;
+		private bool ownHemf;
 		private EmfMetaRecordsCollection _records;
 		private MetaFileContext lastContext;
 		private int counter = 0;
@@ -158,6 +159,7 @@ namespace Sylavel.EmfToXaml
 
 			MetafileHeader header = meta.GetMetafileHeader();
 			hemf = header.IsWmf() ? GDI32.GetMetaFile(_fileName) : GDI32.GetEnhMetaFile(_fileName);
+			ownHemf = !header.IsWmf();
 			if (header.IsWmf())
 			{
 				meta.Dispose();
@@ -189,6 +191,7 @@ namespace Sylavel.EmfToXaml
 				
 				GDI32.METAFILEPICT pict = new GDI32.METAFILEPICT();
 				hemf = GDI32.SetWinMetaFileBits(wmfBuffer.Length, ref wmfBuffer[0], IntPtr.Zero, ref pict);
+				GDI32.DeleteMetaFile(hdc);
 				 meta = new Metafile(hemf, true);
 			}
 
@@ -315,6 +318,9 @@ namespace Sylavel.EmfToXaml
 		{
 			if (this.meta != null)
 				this.meta.Dispose();
+			// The EMF handle opened by Load is ours; the one converted from a WMF belongs to meta
+			if (this.ownHemf)
+				GDI32.DeleteEnhMetaFile(this.hemf);
 			this._fileName = null;
 			this._header = null;
 			this.hemf = IntPtr.Zero;

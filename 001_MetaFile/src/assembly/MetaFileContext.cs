@@ -224,7 +224,7 @@ namespace Sylavel.EmfToXaml
 			newList[list.Length] = obj;
 			list = newList;
 			_size++;
-			return _size - 1;
+			return i + 1;
 		}
 
 		internal void RemoveObject(object obj)

@@ -90,6 +90,12 @@ namespace Sylavel.EmfToXaml.Interop
 		public static extern IntPtr SetWinMetaFileBits(int nSize, ref byte lpMeta16Data, IntPtr hdcRef, ref METAFILEPICT lpMFP);
 
 		[DllImport("gdi32.dll")]
+		public static extern bool DeleteEnhMetaFile(IntPtr hemf);
+
+		[DllImport("gdi32.dll")]
+		public static extern bool DeleteMetaFile(IntPtr hmf);
+
+		[DllImport("gdi32.dll")]
 		public static extern IntPtr GetStockObject(uint fnObject);
 
 		[DllImport("gdi32.dll")]

@@ -17,7 +17,8 @@ namespace Sylavel.EmfToXaml
 		#region Constructors
 		internal SetTextColor(EMRSETTEXTCOLOR record) 
 		{
-			_color = ColorTranslator.FromWin32(Convert.ToInt32(record.crColor));
+			if (record.crColor <= (uint)Int32.MaxValue)
+				_color = ColorTranslator.FromWin32(Convert.ToInt32(record.crColor));
 		}
 		#endregion
 
