@@ -18,16 +18,18 @@ namespace Sylavel.EmfToXaml.Tests
 	public class ProgramTests
 	{
 		/// <summary>Runs a test on a UI thread of its own, with a main window that has opened the drawing.</summary>
-		internal static void WithLoadedWindow(Action<MainForm> test)
+		internal static void WithLoadedWindow(Action<MainForm> test, string path = null, int records = 13)
 		{
 			OnUiThread(() =>
 			{
+				// Controls touched from another thread throw, as on Windows
+				Control.CheckForIllegalCrossThreadCalls = true;
 				using (var form = new MainForm())
 				{
 					form.Show();
-					Set(form, "_currentFilename", Metafiles.Emf(LibraryTests.Drawing));
+					Set(form, "_currentFilename", path ?? Metafiles.Emf(LibraryTests.Drawing));
 					Call(form, "LoadMetafile");
-					Pump(() => Get<StatusBar>(form, "statusBar").Text == "Records count: 13");
+					Pump(() => Get<StatusBar>(form, "statusBar").Text == "Records count: " + records);
 					test(form);
 				}
 			});
@@ -155,6 +157,13 @@ namespace Sylavel.EmfToXaml.Tests
 				Activate(form, "menuButtonPlayAllItem");
 				Assert.False(form.PlayAllFrames);
 			});
+
+			// Bounds that do not start at the origin (10, 0, 50, 40)
+			WithLoadedWindow(form =>
+			{
+				Activate(form, "menuButtonViewNormalItem");
+				Assert.Equal(new Size(40, 40), Get<MetafileViewer>(form, "metafileViewer").ClientSize);
+			}, Metafiles.Wmf(false, WmfTests.Drawing), 12);
 		}
 
 		[Fact]
@@ -188,6 +197,21 @@ namespace Sylavel.EmfToXaml.Tests
 					var log = Get<RichTextBox>(export, "progressOutput");
 					Pump(() => log.Text.Contains("skipped 2 records") && wizard.NextButton.Enabled);
 					Assert.Contains("- Header\n- \tNon supported", log.Text.Replace("\r", ""));
+				}
+
+				// A file that cannot be written: the error is shown, and Next waits for Back
+				using (var export = new ExportForm(form))
+				{
+					export.Show();
+					var wizard = Get<WizardControl.Wizard>(export, "wizard");
+					Get<TextBox>(export, "outputFilename").Text = "/nonexistent/" + Path.GetFileName(output);
+					for (int page = 0; page < 3; page++)
+						wizard.NextButton.PerformClick();
+					var log = Get<RichTextBox>(export, "progressOutput");
+					Pump(() => log.Text.Contains("/nonexistent/"));
+					Assert.False(wizard.NextButton.Enabled);
+					Get<Button>(wizard, "_back").PerformClick();
+					Assert.True(wizard.NextButton.Enabled);
 				}
 				string xaml = File.ReadAllText(output);
 				Assert.Contains("<ScaleTransform ScaleX=\"0.5\" ScaleY=\"1\" />", xaml);

@@ -7,7 +7,7 @@ namespace Sylavel.EmfToXaml.Tests
 	public class WmfTests
 	{
 		/// <summary>The first ten records of LibraryTests.Drawing, as WMF records (y before x, COLORREF in two words).</summary>
-		private static readonly int[][] Drawing =
+		internal static readonly int[][] Drawing =
 		{
 			new[] { 0x0103, 8 },
 			new[] { 0x020C, 100, 200 },

@@ -709,8 +709,11 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 				try {
 					_metafile = new EmfMetafile(this.CurrentFilename);
 					_metaRecords = _metafile.GetMetafileRecords(Rectangle.Empty);
-					OnMetafileRefreshed();
-					this.statusBar.Text = string.Format("Records count: {0}", _metaRecords.Count);
+					// The window and the subscribers of MetafileRefreshed are updated on the window's thread
+					this.Invoke(new MethodInvoker(delegate {
+						OnMetafileRefreshed();
+						this.statusBar.Text = string.Format("Records count: {0}", _metaRecords.Count);
+					}));
 					EnableButtons();
 				} finally {
 					this.Invoke(new MethodInvoker(ResetWait));

@@ -526,6 +526,8 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 		private void wizard_AfterPageDisplayed(object sender, WizardControl.WizardPageEventArgs e)
 		{
 			this.wizard.NextText = "Next";
+			// Each page starts with Next enabled: only the conversion disables it, while it runs
+			this.wizard.NextButton.Enabled = true;
 
 			// If page is settings
 			if(e.Page == this.wizardSettings)
@@ -537,7 +539,7 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 			{
 				// Start export process
 				MethodInvoker method = new MethodInvoker(this.ConvertFile);
-				method.BeginInvoke(null, null);
+				method.BeginInvoke(new AsyncCallback(this.ConvertFileCompleted), method);
 
 			}		
 		}
@@ -545,25 +547,31 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 		private void ConvertFile()
 		{
 			// Disable next buttn
-			this.wizard.NextButton.Enabled = false;
+			this.Invoke(new MethodInvoker(delegate { this.wizard.NextButton.Enabled = false; }));
+			string fileName = null;
 
 			// Istance new converter
 			using(EmfToXamlConverter converter = new EmfToXamlConverter(this.MainForm.Metafile))
 			{
-				if(this.scrollViewerRadio.Checked)
+				// The settings are read on the form's thread
+				this.Invoke(new MethodInvoker(delegate
 				{
-					converter.Scrollable = true;
-				}
-				if(this.transformRadio.Checked)
-				{
-					converter.SurroundWithTransform = true;
-					converter.Scrollable = this.scrollableOption.Checked;
-
-					if(this.scaleOption.Checked)
+					if(this.scrollViewerRadio.Checked)
 					{
-						converter.Scale = new SizeF(float.Parse(this.scaleX.Text)/100, float.Parse(this.scaleY.Text)/100);	
-					}	
-				}
+						converter.Scrollable = true;
+					}
+					if(this.transformRadio.Checked)
+					{
+						converter.SurroundWithTransform = true;
+						converter.Scrollable = this.scrollableOption.Checked;
+
+						if(this.scaleOption.Checked)
+						{
+							converter.Scale = new SizeF(float.Parse(this.scaleX.Text)/100, float.Parse(this.scaleY.Text)/100);	
+						}	
+					}
+					fileName = this.outputFilename.Text;
+				}));
 
 				// Add events
 				converter.BeforeConvertRecord += new BeforeConvertRecordEventHandler(this.Converter_BeforeConvertRecord);
@@ -571,12 +579,29 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 
 				// Start converter
 				this.AddLog("Start conversion...\r\n", false);
-				converter.ConvertToXaml(this.outputFilename.Text);
+				converter.ConvertToXaml(fileName);
 				this.AddLog(string.Format("\r\nFinisced: skipped {0} records", converter.Skipped), false);
 			}
 
 			// Enable next button
-			this.wizard.NextButton.Enabled = true;
+			this.Invoke(new MethodInvoker(delegate { this.wizard.NextButton.Enabled = true; }));
+		}
+
+		/// <summary>
+		/// End of the conversion thread: a failure is shown in the log, and Next stays disabled on this page
+		/// </summary>
+		private void ConvertFileCompleted(IAsyncResult result)
+		{
+			try
+			{
+				((MethodInvoker)result.AsyncState).EndInvoke(result);
+			}
+			catch(Exception ex)
+			{
+				// Nothing to show once the wizard is closed
+				if(!this.IsDisposed)
+					this.AddLog(ex.Message, true);
+			}
 		}
 
 		private delegate void AddLogInvoker(string text, bool warn);

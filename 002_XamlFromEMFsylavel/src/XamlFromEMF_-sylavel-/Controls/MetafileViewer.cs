@@ -103,7 +103,7 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml.Controls
 
 		private RectangleF GetWindowRectangle() {
 			if (MainForm.Metafile!=null && MainForm.MetaRecords.Count>0)
-				return Rectangle.FromLTRB(MainForm.Metafile.Header.Bounds.Left, MainForm.Metafile.Header.Bounds.Top, MainForm.Metafile.Header.Bounds.Width, MainForm.Metafile.Header.Bounds.Height);
+				return Rectangle.FromLTRB(MainForm.Metafile.Header.Bounds.Left, MainForm.Metafile.Header.Bounds.Top, MainForm.Metafile.Header.Bounds.Right, MainForm.Metafile.Header.Bounds.Bottom);
 			else return new RectangleF(0, 0, 0, 0);
 		}
 
