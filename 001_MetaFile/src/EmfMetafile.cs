@@ -141,7 +141,6 @@ namespace Sylavel.EmfToXaml
 				byte[] lpData = new byte[4] {0, 0, 0, 0};
 				this.lastContext = null;
 				IntPtr hDestDC = IntPtr.Zero;
-				hDestDC = IntPtr.Zero;
 				if (GDI32.EnumEnhMetaFile(hDestDC, hemf, new GDI32.ENHMFENUMPROC(this.onEnumEnhMetaFile), ref lpData, ref rect) == 0)
 					throw new InvalidOperationException("Metafile is not an EMF");
 				
@@ -164,34 +163,34 @@ namespace Sylavel.EmfToXaml
 			{
 				meta.Dispose();
 				byte[] wmfBuffer = null;
-				IntPtr hdc = IntPtr.Zero;
+				IntPtr hmf = IntPtr.Zero;
 				if (header.IsWmfPlaceable())
 					using(FileStream st = new FileStream(_fileName, FileMode.Open, FileAccess.Read))
 					{
 						wmfBuffer = new byte[header.MetafileSize];
 						st.Seek(headerSize, SeekOrigin.Begin);	// Salto l'header
 						st.Read(wmfBuffer, 0, wmfBuffer.Length);
-						hdc = GDI32.SetMetaFileBitsEx(wmfBuffer.Length, ref wmfBuffer[0]);
+						hmf = GDI32.SetMetaFileBitsEx(wmfBuffer.Length, ref wmfBuffer[0]);
 					}
 				else 
 				{
-					hdc = hemf;
-					int size = GDI32.GetMetaFileBitsEx(hdc, 0, ref wmfBuffer);
+					hmf = hemf;
+					int size = GDI32.GetMetaFileBitsEx(hmf, 0, ref wmfBuffer);
 					if (size == 0)
 						throw new InvalidOperationException("Cannot convert WMF to EMF format");
 					
 					wmfBuffer = new byte[size];
-					size = GDI32.GetMetaFileBitsEx(hdc, wmfBuffer.Length, ref wmfBuffer);
+					size = GDI32.GetMetaFileBitsEx(hmf, wmfBuffer.Length, ref wmfBuffer);
 					if (size == 0)
 						throw new InvalidOperationException("Cannot convert WMF to EMF format");
 
 				}
-				if (hdc == IntPtr.Zero)
+				if (hmf == IntPtr.Zero)
 					throw new InvalidOperationException("Cannot convert WMF to EMF format");
 				
 				GDI32.METAFILEPICT pict = new GDI32.METAFILEPICT();
 				hemf = GDI32.SetWinMetaFileBits(wmfBuffer.Length, ref wmfBuffer[0], IntPtr.Zero, ref pict);
-				GDI32.DeleteMetaFile(hdc);
+				GDI32.DeleteMetaFile(hmf);
 				 meta = new Metafile(hemf, true);
 			}
 
@@ -203,7 +202,6 @@ namespace Sylavel.EmfToXaml
 		/// </summary>
 		private int onEnumEnhMetaFile(IntPtr hDC, IntPtr lpHTable, IntPtr lpEMFR, int nObj,IntPtr lpData)
 		{
-			GDI32.HANDLETABLE table = (GDI32.HANDLETABLE)Marshal.PtrToStructure(lpHTable, typeof(GDI32.HANDLETABLE));
 			GDI32.EMR emr = (GDI32.EMR)Marshal.PtrToStructure(lpEMFR, typeof(GDI32.EMR));
 			EmfMetaRecord newRecord = EmfMetaRecord.FromEMR(this, this.counter, emr, lpHTable, lpEMFR, nObj, this.lastContext);
 			this.counter++;

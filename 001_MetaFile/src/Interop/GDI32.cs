@@ -133,13 +133,6 @@ namespace Sylavel.EmfToXaml.Interop
 		}
 
 		[StructLayout(LayoutKind.Sequential)]
-		public struct HANDLETABLE
-		{
-			[MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
-			public IntPtr[] objectHandle;
-		}
-
-		[StructLayout(LayoutKind.Sequential)]
 		public struct METAFILEPICT
 		{
 			public int mm;
