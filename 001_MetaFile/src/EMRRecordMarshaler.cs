@@ -132,7 +132,7 @@ namespace Sylavel.EmfToXaml
 			int n = 28;
             for (int i = 0; i < tmp.cpts; i++)
 			{
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt32() + n + i * Marshal.SizeOf(typeof(POINTS)));
+				IntPtr pPtr = new IntPtr(_lpEMFR.ToInt32() + n + i * Marshal.SizeOf(typeof(POINTS)));
 				POINTS pt = (POINTS)Marshal.PtrToStructure(pPtr, typeof(POINTS));
                 mrPolyDraw16.apts[i] = pt;
 			}
@@ -156,7 +156,7 @@ namespace Sylavel.EmfToXaml
 			int n = 28;
             for (int i = 0; i < tmp.cptl; i++)
 			{
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt32() + n + i * Marshal.SizeOf(typeof(POINTL)));
+				IntPtr pPtr = new IntPtr(_lpEMFR.ToInt32() + n + i * Marshal.SizeOf(typeof(POINTL)));
 				POINTL pt = (POINTL)Marshal.PtrToStructure(pPtr, typeof(POINTL));
                 mrPolyDraw.aptl[i] = pt;
 			}
@@ -244,7 +244,7 @@ namespace Sylavel.EmfToXaml
 			int n = 28;
             for (int i = 0; i < pltmp.cptl; i++)                 // X non aligned
 			{
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt32() + n + i * 8);
+				IntPtr pPtr = new IntPtr(_lpEMFR.ToInt32() + n + i * 8);
 				POINTL pt = (POINTL)Marshal.PtrToStructure(pPtr, typeof(POINTL));
                 mrPolyline.aptl[i] = pt;
 			}
@@ -272,7 +272,7 @@ namespace Sylavel.EmfToXaml
             for (int i = 0; i < emrTemp.nPolys; i++)
 			{
 				n += Marshal.SizeOf(typeof(uint));
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt64() + n);
+				IntPtr pPtr = new IntPtr(_lpEMFR.ToInt64() + n);
 				uint l = (uint)Marshal.PtrToStructure(pPtr, typeof(uint));
 				
 				emr.aPolyCounts[i] = l;
@@ -281,7 +281,7 @@ namespace Sylavel.EmfToXaml
 			n += 4;
             for (int i = 0; i < emrTemp.cpts; i++)
 			{
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt64() + n + i * Marshal.SizeOf(typeof(POINTS)));
+				IntPtr pPtr = new IntPtr(_lpEMFR.ToInt64() + n + i * Marshal.SizeOf(typeof(POINTS)));
 				POINTS pt = (POINTS)Marshal.PtrToStructure(pPtr, typeof(POINTS));
                 emr.apts[i] = pt;
 			}
@@ -304,7 +304,7 @@ namespace Sylavel.EmfToXaml
 			int n = 28;
             for (int i = 0; i < pl16tmp.cpts; i++)                 // X non aligned
 			{
-				IntPtr pPtr = new IntPtr(((IntPtr)_lpEMFR).ToInt64() + n + i * Marshal.SizeOf(typeof(POINTS)));
+				IntPtr pPtr = new IntPtr(_lpEMFR.ToInt64() + n + i * Marshal.SizeOf(typeof(POINTS)));
 				POINTS pt = (POINTS)Marshal.PtrToStructure(pPtr, typeof(POINTS));
                 mrPolyline16.apts[i] = pt;
 			}

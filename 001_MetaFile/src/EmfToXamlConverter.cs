@@ -66,7 +66,7 @@ namespace Sylavel.EmfToXaml
 			// Load file
 			using (StreamWriter stream = new StreamWriter(fileName, false))
 			{
-				return this.ConvertToXaml((TextWriter)stream);
+				return this.ConvertToXaml(stream);
 			}
 		}
 
@@ -79,7 +79,7 @@ namespace Sylavel.EmfToXaml
 		{
 			// Load file
 			StreamWriter streamWriter = new StreamWriter(stream);
-			return this.ConvertToXaml((TextWriter)streamWriter);
+			return this.ConvertToXaml(streamWriter);
 		}
 		
 		/// <summary>
@@ -90,7 +90,7 @@ namespace Sylavel.EmfToXaml
 		public MetaFileContext ConvertToXaml(TextWriter writer)
 		{
 			// Store metafile
-			_records = (EmfMetaRecordsCollection)_file.GetMetafileRecords();
+			_records = _file.GetMetafileRecords();
 			_document = new XmlDocument();
 			
 			// Convert records

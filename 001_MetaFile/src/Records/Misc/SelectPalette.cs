@@ -43,7 +43,7 @@ namespace Sylavel.EmfToXaml
 				
 				NewContext();
 
-				Context._currentPalette = (PaletteEntry)Context.Palettes[this.PaletteIndex-1];
+				Context._currentPalette = Context.Palettes[this.PaletteIndex-1];
 				Context._currentObject = Context._currentPalette;
 			}
 		}
