@@ -17,7 +17,7 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 		private WizardControl.WizardPage wizardFileName;
 		private System.Windows.Forms.TextBox outputFilename;
 		private System.Windows.Forms.SaveFileDialog saveFileDialog;
-		private System.Windows.Forms.Button btnInputDirBrowser;
+		private System.Windows.Forms.Button btnOutputFileBrowser;
 		private System.Windows.Forms.ErrorProvider errorProvider;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.Label label1;
@@ -82,7 +82,7 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 			this.wizardFileName = new WizardControl.WizardPage();
 			this.outputFilename = new System.Windows.Forms.TextBox();
 			this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
-			this.btnInputDirBrowser = new System.Windows.Forms.Button();
+			this.btnOutputFileBrowser = new System.Windows.Forms.Button();
 			this.errorProvider = new System.Windows.Forms.ErrorProvider();
 			this.label1 = new System.Windows.Forms.Label();
 			this.wizardSettings = new WizardControl.WizardPage();
@@ -135,7 +135,7 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 			// 
 			this.wizardFileName.Controls.Add(this.openOuputFile);
 			this.wizardFileName.Controls.Add(this.label1);
-			this.wizardFileName.Controls.Add(this.btnInputDirBrowser);
+			this.wizardFileName.Controls.Add(this.btnOutputFileBrowser);
 			this.wizardFileName.Controls.Add(this.outputFilename);
 			this.wizardFileName.Description = "Choose destination filename";
 			this.wizardFileName.Heading = "Destination";
@@ -160,14 +160,14 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 			this.saveFileDialog.Title = "Choose destination filename";
 			this.saveFileDialog.FileOk += new System.ComponentModel.CancelEventHandler(this.saveFileDialog_FileOk);
 			// 
-			// btnInputDirBrowser
+			// btnOutputFileBrowser
 			// 
-			this.btnInputDirBrowser.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.btnInputDirBrowser.Location = new System.Drawing.Point(376, 30);
-			this.btnInputDirBrowser.Name = "btnInputDirBrowser";
-			this.btnInputDirBrowser.TabIndex = 3;
-			this.btnInputDirBrowser.Text = "Sfoglia...";
-			this.btnInputDirBrowser.Click += new System.EventHandler(this.btnInputDirBrowser_Click);
+			this.btnOutputFileBrowser.FlatStyle = System.Windows.Forms.FlatStyle.System;
+			this.btnOutputFileBrowser.Location = new System.Drawing.Point(376, 30);
+			this.btnOutputFileBrowser.Name = "btnOutputFileBrowser";
+			this.btnOutputFileBrowser.TabIndex = 3;
+			this.btnOutputFileBrowser.Text = "Sfoglia...";
+			this.btnOutputFileBrowser.Click += new System.EventHandler(this.btnOutputFileBrowser_Click);
 			// 
 			// errorProvider
 			// 
@@ -457,7 +457,7 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void btnInputDirBrowser_Click(object sender, System.EventArgs e)
+		private void btnOutputFileBrowser_Click(object sender, System.EventArgs e)
 		{
 			this.saveFileDialog.ShowDialog(this);
 		}
@@ -631,9 +631,9 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 		private void Converter_BeforeConvertRecord(object sender, BeforeConvertRecordEventArgs e)
 		{
 			// Retrive Frame of this record
-			Frame record = this.MainForm.Frames.GetFromMetaRecord(e.MetaRecord);
-			if(record != null)
-				e.Skip = record.Skip;
+			Frame frame = this.MainForm.Frames.GetFromMetaRecord(e.MetaRecord);
+			if(frame != null)
+				e.Skip = frame.Skip;
 		}
 
 		private void Converter_AfterConvertRecord(object sender, AfterConvertRecordEventArgs e)

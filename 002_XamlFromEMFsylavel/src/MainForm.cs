@@ -763,8 +763,8 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 						if (v > new Version(Application.ProductVersion)) {
 							string text = string.Format("New version available {0} released on {1:D}." + Environment.NewLine + Environment.NewLine + "Do you want to download it now?", 
 								v, DateTime.Parse(doc.DocumentElement.GetElementsByTagName("date")[0].InnerText));
-							DialogResult rr = MessageBox.Show(text, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Information);
-							if (rr == DialogResult.Yes) {
+							DialogResult answer = MessageBox.Show(text, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Information);
+							if (answer == DialogResult.Yes) {
 								string url = doc.DocumentElement.GetElementsByTagName("location")[0].InnerText;
 								Uri uri;
 								if (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
