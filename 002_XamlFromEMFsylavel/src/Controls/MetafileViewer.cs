@@ -120,11 +120,11 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml.Controls
 				if (windowBounds.Width>windowBounds.Height) {
 					// Viene verticalizzata
 					newWidth = ClientRectangle.Width;
-					newHeight = windowBounds.Height * ClientRectangle.Width / Convert.ToSingle(windowBounds.Width);
+					newHeight = windowBounds.Height * ClientRectangle.Width / windowBounds.Width;
 				}
 				if (windowBounds.Height>windowBounds.Width || newHeight>ClientRectangle.Height) {
 					newHeight = ClientRectangle.Height;
-					newWidth = windowBounds.Width * ClientRectangle.Height / Convert.ToSingle(windowBounds.Height);
+					newWidth = windowBounds.Width * ClientRectangle.Height / windowBounds.Height;
 				}
 			} else if (ViewMode==ViewMode.Stretch) {
 				// Ricalcolo visto che non invoca il resize
