@@ -19,6 +19,7 @@ namespace Sylavel.EmfToXaml
 		private IntPtr hemf = IntPtr.Zero;
 		private bool ownHemf;
 		private EmfMetaRecordsCollection _records;
+		private EmfMetaRecordsCollection reading;
 		private MetaFileContext lastContext;
 		private int counter = 0;
 
@@ -126,9 +127,11 @@ namespace Sylavel.EmfToXaml
 				return _records;
 			lock (this)
 			{
+				// A caller that waited for the lock takes the records the first one read
+				if (_records != null)
+					return _records;
 				this.counter = 0;
-				if (_records == null)
-					_records = new EmfMetaRecordsCollection();
+				this.reading = new EmfMetaRecordsCollection();
 
 				RECT rect = new RECT();
 				if (destination.IsEmpty)
@@ -144,6 +147,8 @@ namespace Sylavel.EmfToXaml
 				if (GDI32.EnumEnhMetaFile(hDestDC, hemf, new GDI32.ENHMFENUMPROC(this.onEnumEnhMetaFile), ref lpData, ref rect) == 0)
 					throw new InvalidOperationException("Metafile is not an EMF");
 				
+				// Only a whole enumeration is kept: after a failure the next call reads the file again
+				_records = this.reading;
 				return _records;
 			}
 		}
@@ -207,7 +212,7 @@ namespace Sylavel.EmfToXaml
 			this.counter++;
 
 			this.lastContext = newRecord.Context;
-			_records.Add(newRecord);
+			this.reading.Add(newRecord);
 
 			return 1;
 		}

@@ -371,13 +371,14 @@ namespace Sylavel.EmfToXaml
 
 		public static SizeF SizeToViewPort(Size size, EmfMetaRecord record)
 		{
-			PointF point = PointToViewPort(new Point(size), record);
+			// A size is only scaled: the origins move points, not lengths
+			PointF point = new PointF(size.Width * record.Context.ScaleXFactor, size.Height * record.Context.ScaleYFactor);
 			return new SizeF(point);
 		}
 
 		public static SizeF SizeToViewPort(SizeF size, EmfMetaRecord record)
 		{
-			PointF point = PointToViewPort(size.ToPointF(), record);
+			PointF point = new PointF(size.Width * record.Context.ScaleXFactor, size.Height * record.Context.ScaleYFactor);
 			return new SizeF(point);
 		}
 

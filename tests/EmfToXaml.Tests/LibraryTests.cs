@@ -110,6 +110,10 @@ namespace Sylavel.EmfToXaml.Tests
 			// Extents set again replace the old ones; a text colour with its high bit set is read as none
 			string again = Emf(new[] { new[] { EmrSetTextColor, -1 } }.Concat(Drawing.Take(3)).Concat(Drawing.Skip(1)).ToArray());
 			Assert.Equal(Shapes(doc), Shapes(Convert(again)));
+
+			// A size is scaled, and not moved by the window origin (10, 0)
+			using (var metafile = new EmfMetafile(Emf(Drawing)))
+				Assert.Equal(new SizeF(20, 20), EmfToXamlConverter.SizeToViewPort(new Size(40, 20), metafile.GetMetafileRecords()[9]));
 		}
 
 		[Fact]
@@ -157,7 +161,8 @@ namespace Sylavel.EmfToXaml.Tests
 		{
 			string path = Emf(Drawing[4], Drawing[5], Drawing[6], Drawing[7], new[] { EmrDeleteObject, 1 },
 				new[] { EmrSelectObject, unchecked((int)0x80000005) }, new[] { EmrSelectObject, unchecked((int)0x80000007) },
-				new[] { EmrSelectObject, unchecked((int)0x80000000) }, new[] { EmrSelectObject, unchecked((int)0x80000008) });
+				new[] { EmrSelectObject, unchecked((int)0x80000000) }, new[] { EmrSelectObject, unchecked((int)0x80000008) },
+				new[] { EmrSelectPalette, 2 });
 			using (var metafile = new EmfMetafile(path))
 			{
 				EmfMetaRecordsCollection r = metafile.GetMetafileRecords();
@@ -169,6 +174,8 @@ namespace Sylavel.EmfToXaml.Tests
 				Assert.Equal(Color.White, r[8].Context.CurrentBrush.Color);
 				Assert.True(r[9].Context.CurrentPen.IsNull);
 				Assert.Equal(Color.FromArgb(200, 0, 0).ToArgb(), r[2].Context.CurrentPen.Color.ToArgb());
+				// A palette index past the palette's entries (here none) selects nothing
+				Assert.Null(r[10].Context.CurrentPalette);
 			}
 		}
 
@@ -176,7 +183,11 @@ namespace Sylavel.EmfToXaml.Tests
 		public void RecordDataPastItsSizeIsRefused()
 		{
 			using (var metafile = new EmfMetafile(Emf(new[] { EmrGdiComment, 64, 0 })))
+			{
 				Assert.Throws<ArgumentException>(() => metafile.GetMetafileRecords());
+				// No part of the failed enumeration is kept as the file's records
+				Assert.Throws<ArgumentException>(() => metafile.GetMetafileRecords());
+			}
 		}
 
 		[Fact]

@@ -37,7 +37,8 @@ namespace Sylavel.EmfToXaml
 		#region Methods
 		internal override void ChangeContext()
 		{
-			if (PaletteIndex>0 && PaletteIndex<=Context.Objects.Count)
+			// The index is read in the palette's entries, so it is bounded by them
+			if (PaletteIndex>0 && PaletteIndex<=Context.Palettes.Count)
 			{
 				base.ChangeContext();
 				
