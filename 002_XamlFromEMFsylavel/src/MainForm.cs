@@ -672,10 +672,11 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 			// Show wait
 			this.waitForm = new WaitForm();
 			this.waitForm.Owner = this;
+			// Shown first: its size is the one it takes when shown
+			this.waitForm.Show();
 			Point p = this.Location;
 			p.Offset(this.Size.Width / 2, this.Size.Height / 2);
-			p.Offset(- this.waitForm.Location.X, - this.waitForm.Location.Y);
-			this.waitForm.Show();
+			p.Offset(- this.waitForm.Size.Width / 2, - this.waitForm.Size.Height / 2);
 			this.waitForm.Location = p;
 			this.Cursor = Cursors.WaitCursor;
 			// Start thread
@@ -707,11 +708,17 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 		private void LoadRecords() {
 			try {
 				try {
-					_metafile = new EmfMetafile(this.CurrentFilename);
-					_metaRecords = _metafile.GetMetafileRecords(Rectangle.Empty);
+					EmfMetafile metafile = new EmfMetafile(this.CurrentFilename);
+					EmfMetaRecordsCollection records = metafile.GetMetafileRecords(Rectangle.Empty);
 					// The window and the subscribers of MetafileRefreshed are updated on the window's thread
 					this.Invoke(new MethodInvoker(delegate {
+						// The new file and its records replace the old ones together, once both are read
+						EmfMetafile previous = _metafile;
+						_metafile = metafile;
+						_metaRecords = records;
 						OnMetafileRefreshed();
+						// No frame shows the previous file any more
+						if (previous != null) previous.Dispose();
 						this.statusBar.Text = string.Format("Records count: {0}", _metaRecords.Count);
 					}));
 					EnableButtons();
@@ -775,7 +782,8 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml
 				} finally {
 					this.checkForUpdateResult = null;
 				}
-			} catch (WebException ex) {
+			} catch (Exception ex) {
+				// Not only the request: an answer that is not XML, or lacks an element, or a version or date that cannot be read
 				this.ShowError(ex.Message);
 			}
 		}

@@ -4,8 +4,11 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Sylavel.EmfToXaml.WinEmfToXaml;
 using Sylavel.EmfToXaml.WinEmfToXaml.Components;
@@ -102,6 +105,22 @@ namespace Sylavel.EmfToXaml.Tests
 				Assert.Equal(13, form.Frames.Count);
 				Assert.Same(form.MetaRecords[9], form.Frames[9].MetaRecord);
 				Assert.Equal(13, Get<FramesList>(form, "framesList").Controls.Count);
+
+				// Another file: the wait window is centred over the main one, and the first file, with its frames' viewers,
+				// is kept whole until the new records are read, then released
+				EmfMetafile first = form.Metafile;
+				Control[] viewers = Get<FramesList>(form, "framesList").Controls.Cast<Control>().ToArray();
+				Set(form, "_currentFilename", Metafiles.Wmf(false, WmfTests.Drawing));
+				Call(form, "LoadMetafile");
+				Form wait = Get<WaitForm>(form, "waitForm");
+				Assert.Equal(new Point(form.Left + form.Width / 2, form.Top + form.Height / 2), new Point(wait.Left + wait.Width / 2, wait.Top + wait.Height / 2));
+				Thread.Sleep(500);
+				Assert.Same(first, form.Metafile);
+				Assert.Same(first, form.MetaRecords[0].Metafile);
+				Pump(() => Get<StatusBar>(form, "statusBar").Text == "Records count: 12");
+				Assert.Same(form.Metafile, form.MetaRecords[0].Metafile);
+				Assert.Equal(IntPtr.Zero, first.HandleEmf);
+				Assert.All(viewers, viewer => Assert.True(viewer.IsDisposed));
 			});
 		}
 
@@ -242,6 +261,52 @@ namespace Sylavel.EmfToXaml.Tests
 				Activate(form, "menuButtonExitItem");
 				Assert.True(form.IsDisposed || !form.Visible);
 			});
+		}
+
+		[Fact]
+		public void CheckForUpdatesShowsAnAnswerThatIsNotXmlAsAnError()
+		{
+			// A web host that answers anything with text that is not XML
+			var host = new TcpListener(IPAddress.Loopback, 0);
+			host.Start();
+			var answered = Task.Run(() =>
+			{
+				using (TcpClient client = host.AcceptTcpClient())
+				{
+					NetworkStream stream = client.GetStream();
+					var request = new StringBuilder();
+					while (!request.ToString().EndsWith("\r\n\r\n"))
+						request.Append((char)stream.ReadByte());
+					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 7\r\n\r\nnot xml");
+					stream.Write(answer, 0, answer.Length);
+				}
+			});
+			IWebProxy proxy = WebRequest.DefaultWebProxy;
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)host.LocalEndpoint).Port);
+			try
+			{
+				OnUiThread(() =>
+				{
+					// Mono's message box, shown from the answer's thread as on Windows, disables the main window from there
+					Control.CheckForIllegalCrossThreadCalls = false;
+					using (var form = new MainForm())
+					{
+						form.Show();
+						// Mono's WinForms context posts to the thread of the first window made in this process, another test's
+						SynchronizationContext.SetSynchronizationContext(null);
+						Activate(form, "menuCheckUpdatesButton");
+						Form box = null;
+						Pump(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null);
+						box.Invoke(new MethodInvoker(box.Close));
+					}
+				});
+				Assert.True(answered.Wait(0));
+			}
+			finally
+			{
+				WebRequest.DefaultWebProxy = proxy;
+				host.Stop();
+			}
 		}
 
 		[Fact]

@@ -40,6 +40,9 @@ namespace Sylavel.EmfToXaml.WinEmfToXaml.Controls {
 		private void Frames_FramesRefreshed(object sender, EventArgs e) {
 			if (InvokeRequired) { Invoke(new EventHandler(Frames_FramesRefreshed), new object[]{this, e}); return; }
 
+			// The old frames' viewers are released with their window handles
+			for (int i = Controls.Count-1; i>=0; i--)
+				Controls[i].Dispose();
 			Controls.Clear();
 			_selectedFrameIndex = -1;
 			OnSelectedFrameIndexChanged();
