@@ -371,13 +371,12 @@ namespace Sylavel.EmfToXaml
 
 		public static SizeF SizeToViewPort(Size size, EmfMetaRecord record)
 		{
-			// A size is only scaled: the origins move points, not lengths
-			PointF point = new PointF(size.Width * record.Context.ScaleXFactor, size.Height * record.Context.ScaleYFactor);
-			return new SizeF(point);
+			return SizeToViewPort(new SizeF(size), record);
 		}
 
 		public static SizeF SizeToViewPort(SizeF size, EmfMetaRecord record)
 		{
+			// A size is only scaled: the origins move points, not lengths
 			PointF point = new PointF(size.Width * record.Context.ScaleXFactor, size.Height * record.Context.ScaleYFactor);
 			return new SizeF(point);
 		}
